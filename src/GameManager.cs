@@ -410,6 +410,8 @@ public class GameManager : MonoBehaviour {
 			win.SetActive(true);
 			// Completion flag read by the level select screen.
 			PlayerPrefs.SetInt("Level"+PlayerPrefs.GetInt("CurLvl"), 1);
+			// Highest level won so far, read by nextCtrl to enable the Next button.
+			PlayerPrefs.SetInt("Maxlvl", Math.Max(PlayerPrefs.GetInt("Maxlvl"), PlayerPrefs.GetInt("CurLvl")));
 			if (PlayerPrefs.GetInt ("Time") == 0 && SteamManager.Initialized)
 			{
 				Steamworks.SteamUserStats.SetAchievement("ACHIVEMENT_WITH_TIMER");
