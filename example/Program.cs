@@ -77,7 +77,7 @@ public static class Program
 			shown.Add("\"" + text.text + "\"");
 		if (o.GetComponent<Image>() is Image image) {
 			shown.Add(image.sprite?.name ?? "");
-			shown.Add(image.color == Color.gray ? "gray" : image.color == Color.white ? "white" : image.color.ToString());
+			shown.Add(image.color == Color.gray ? "gray" : "white");
 			if (image.fillAmount != 1)
 				shown.Add("fill " + image.fillAmount.ToString("0.00"));
 		}
