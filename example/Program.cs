@@ -76,7 +76,8 @@ public static class Program
 		if (o.GetComponent<Text>() is Text text)
 			shown.Add("\"" + text.text + "\"");
 		if (o.GetComponent<Image>() is Image image) {
-			shown.Add(image.sprite?.name ?? "");
+			if (image.sprite != null)
+				shown.Add(image.sprite.name);
 			shown.Add(image.color == Color.gray ? "gray" : "white");
 			if (image.fillAmount != 1)
 				shown.Add("fill " + image.fillAmount.ToString("0.00"));
@@ -89,7 +90,7 @@ public static class Program
 			shown.Add($"grid {grid.cellSize.x}x{grid.cellSize.y} {(grid.enabled ? "on" : "off")}");
 		if (o.transform.localScale != Vector3.one)
 			shown.Add($"scale {o.transform.localScale.x:0.##}x{o.transform.localScale.y:0.##}");
-		screen.AppendLine(string.Join(" ", shown.Where(s => s != "")));
+		screen.AppendLine(string.Join(" ", shown));
 		for (int i = 0; i < o.transform.childCount; i++)
 			Show(screen, o.transform.GetChild(i).gameObject, indent + "  ");
 	}

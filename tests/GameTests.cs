@@ -34,8 +34,7 @@ public class GameTests
 	static void Open(int level)
 	{
 		PlayerPrefs.SetInt("CurLvl", level);
-		Time.timeScale = 1;
-		SceneManager.LoadScene(2);
+		Find("Canvas").GetComponent<ScenesSwitch>().Game();
 		Run("");
 	}
 
