@@ -43,8 +43,9 @@ public class ScenesSwitch : MonoBehaviour {
 
 	public void NextLevel()
 	{
-		// There is no upper bound; past 60, stst builds no board.
-		PlayerPrefs.SetInt ("CurLvl",PlayerPrefs.GetInt("CurLvl")+1);
+		// After 60 it wraps back to 1, as the level select's pages do, since stst builds no board
+		// past 60.
+		PlayerPrefs.SetInt ("CurLvl",PlayerPrefs.GetInt("CurLvl")%60+1);
 		Restart ();
 	}
 }

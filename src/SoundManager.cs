@@ -10,11 +10,11 @@ public class SoundManager : MonoBehaviour {
 	{
 		GameObject[] objs = GameObject.FindGameObjectsWithTag("MusicObj");
 		// The first MusicObj survives scene loads, and a copy brought in by a later load is
-		// destroyed.
+		// destroyed. The tag search keeps no order, so the kept one is told by its scene.
 		if(objs.Length == 1)
 			DontDestroyOnLoad(GameObject.Find ("MusicObj"));
 		else 
-			Destroy(objs[1].gameObject);
+			Destroy(objs[1].scene.name == "DontDestroyOnLoad" ? objs[0] : objs[1]);
 	}
 
 	/// <summary>

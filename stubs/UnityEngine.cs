@@ -37,6 +37,11 @@ namespace UnityEngine
 		}
 
 		public GameObject gameObject => this;
+		/// <summary>
+		/// A kept object is in Unity's DontDestroyOnLoad scene; any other is in the active one, since a
+		/// load removes the rest.
+		/// </summary>
+		public SceneManagement.Scene scene => kept ? new SceneManagement.Scene { name = "DontDestroyOnLoad" } : SceneManagement.SceneManager.GetActiveScene();
 		public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value) => activeSelf = value;
 		public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
