@@ -54,7 +54,7 @@ public class GameManager : MonoBehaviour {
 	/// Maps CurLvl to a difficulty index and a count of distinct faces. A level outside 1..60,
 	/// including 0 for an unset key, builds no cards.
 	/// </summary>
-	void stst(){
+	void BuildLevelBoard(){
 	int lvl = PlayerPrefs.GetInt ("CurLvl");
 		if (lvl == 1) {
 			this.BoardStat (0, 3);
@@ -249,7 +249,7 @@ public class GameManager : MonoBehaviour {
 		FinalDiff [7] = AllDiff.Board8;
 		FinalDiff [8] = AllDiff.Board9;
 		FinalDiff [9] = AllDiff.Board10;
-		this.stst ();
+		this.BuildLevelBoard ();
 		if (PlayerPrefs.GetInt ("Time") == 0)
 		{
 		// Four seconds per card, and child 0 is not counted as a card. For example, 24 cards give

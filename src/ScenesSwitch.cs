@@ -43,8 +43,8 @@ public class ScenesSwitch : MonoBehaviour {
 
 	public void NextLevel()
 	{
-		// After 60 it wraps back to 1, as the level select's pages do, since stst builds no board
-		// past 60.
+		// After 60 it wraps back to 1, as the level select's pages do, since BuildLevelBoard builds
+		// no board past 60.
 		PlayerPrefs.SetInt ("CurLvl",PlayerPrefs.GetInt("CurLvl")%60+1);
 		Restart ();
 	}
