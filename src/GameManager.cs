@@ -324,11 +324,11 @@ public class GameManager : MonoBehaviour {
 		CardPrefab.SetActive (false);
 		// The grid places the cards and is then switched off, so hidden matched cards do not make
 		// the rest slide into their cells.
-		StartCoroutine(offgreed(Board));
+		StartCoroutine(OffGrid(Board));
 	}
-	IEnumerator offgreed(GameObject brd){
+	IEnumerator OffGrid(GameObject board){
 		yield return new WaitForSeconds (0.1f);
-		brd.GetComponent<GridLayoutGroup> ().enabled = false;
+		board.GetComponent<GridLayoutGroup> ().enabled = false;
 	}
 
 	/// <summary>
