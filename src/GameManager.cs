@@ -291,10 +291,10 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// uc is the number of distinct faces. Each face 001..uc appears Count/uc times and the
-	/// remainder is dropped. For example, Count 20 with uc 6 gives three of each, 18 cards.
+	/// faces is the number of distinct faces. Each face 001..faces appears Count/faces times and
+	/// the remainder is dropped. For example, Count 20 with 6 faces gives three of each, 18 cards.
 	/// </summary>
-	public void BoardStat(int b,int uc){
+	public void BoardStat(int difficulty,int faces){
 		GameObject Board = GameObject.Find ("Board");
 		// Clones copy the prefab's active state, so the prefab is on while instantiating and off
 		// afterwards.
@@ -309,10 +309,10 @@ public class GameManager : MonoBehaviour {
 		}
 		int crds = 0;
 		Debug.Log (Board);
-		Board.GetComponent<GridLayoutGroup> ().cellSize = new Vector2 (FinalDiff[b].SizeX, FinalDiff[b].SizeY);
-		for (int i = 0; i < FinalDiff[b].Count/uc; i++) {
+		Board.GetComponent<GridLayoutGroup> ().cellSize = new Vector2 (FinalDiff[difficulty].SizeX, FinalDiff[difficulty].SizeY);
+		for (int i = 0; i < FinalDiff[difficulty].Count/faces; i++) {
 			int uniquecard = 0;
-			for (int e = 0; e < uc; e++) {
+			for (int e = 0; e < faces; e++) {
 				GameObject n = Instantiate (CardPrefab)as GameObject;
 				n.transform.SetParent(Board.transform);
 				n.transform.localScale = Vector3.one;
